@@ -2203,7 +2203,7 @@ namespace ConfiguradorDalriren
             //obtenemos las configuraciones predefinidas
             Dictionary<String, String> defaults = ConfiguradorDalriren.Common.DefaultSettingsUtil.Instance.getDalrirenExeDefaultSettings(app, dbServerName, dbUserName, dbPassword);
            
-            string fileConfig = ConfiguradorDalriren.Common.DirectoryUtil.Instance.getAppSetupFile(app, "dalriren.exe.config");
+            string fileConfig = ConfiguradorDalriren.Common.DirectoryUtil.Instance.getAppSetupFile(app, "Dalriren.exe.config");
 
             //iteramos las configuraciones pre-definidas para actualizar el archivo de configuración
             foreach (KeyValuePair<String, String> config in defaults)

@@ -17,11 +17,11 @@ namespace ConfiguradorDalriren.Common
         /// The native key is tried first and the Wow6432Node key only when the first gives null or
         /// an empty string, so a 32-bit install seen from a 64-bit process is still found.
         /// </summary>
-        private const string hklm_serv = @"HKEY_LOCAL_MACHINE\SOFTWARE\Computación en Acción, SA CV\CONTPAQ I Servidor de Aplicaciones\";
-        private const string hklmW_serv = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Computación en Acción, SA CV\CONTPAQ I Servidor de Aplicaciones\";
+        private const string hklm_serv = @"HKEY_LOCAL_MACHINE\SOFTWARE\Computación en Acción, SA CV\LORLEREL I Servidor de Aplicaciones\";
+        private const string hklmW_serv = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Computación en Acción, SA CV\LORLEREL I Servidor de Aplicaciones\";
             
-        private const string hklmW_add = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Computación en Acción, SA CV\CONTPAQ I Almacen Digital\";
-        private const string hklm_add = @"HKEY_LOCAL_MACHINE\SOFTWARE\Computación en Acción, SA CV\CONTPAQ I Almacen Digital\";
+        private const string hklmW_add = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Computación en Acción, SA CV\LORLEREL I Almacen Digital\";
+        private const string hklm_add = @"HKEY_LOCAL_MACHINE\SOFTWARE\Computación en Acción, SA CV\LORLEREL I Almacen Digital\";
 
         private const string keyInstaller = "DIRECTORIOBASE";
         private const string keyData = "DIRECTORIODATOS";
@@ -49,7 +49,7 @@ namespace ConfiguradorDalriren.Common
         }
 
         /// <summary>
-        /// Obtiene el directorio base de la aplicación "CONTPAQ i Servidor de Aplicaciones"
+        /// Obtiene el directorio base de la aplicación "LORLEREL i Servidor de Aplicaciones"
         /// </summary>
         /// <returns></returns>
         public string getInstallerDirectory()
@@ -68,7 +68,7 @@ namespace ConfiguradorDalriren.Common
 
 
         /// <summary>
-        /// Obtiene el tipo de instalación de la aplicación "CONTPAQ i Almacen Digital"
+        /// Obtiene el tipo de instalación de la aplicación "LORLEREL i Almacen Digital"
         /// </summary>
         /// <returns></returns>
         public string getInstallationType()
