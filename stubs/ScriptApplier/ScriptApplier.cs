@@ -11,7 +11,7 @@ namespace ScriptApplier
         private const string baseDatos = "DB_Directory";
         private readonly string cadenaConexion;
 
-        public string ErrorDescripcion { get; set; }
+        public string ErrorDescripcion { get; private set; }
 
         public ScriptApplier(string server, string user, string password, string database, string exePath)
         {

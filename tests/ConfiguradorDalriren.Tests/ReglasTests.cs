@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.RegularExpressions;
-using System.Xml.Linq;
 using ConfiguradorDalriren;
 using ConfiguradorDalriren.Common;
 using ConfiguradorDalriren.Helpers;
@@ -67,7 +65,6 @@ namespace ConfiguradorDalriren.Tests
             ConfigUtil.Instance.encriptUserData(ruta, "Seccion", "add", "password", "password_Crypto");
             ConfigUtil.Instance.encriptUserData(ruta, "Seccion", "add", "otra", "otra_Crypto");
 
-            XDocument documento = XDocument.Load(ruta);
             Assert.Equal("uno", ConfigUtil.Instance.getElementByKeyName(ruta, "Seccion", "add", "password").Attribute("value").Value);
             Assert.Equal("dos", ConfigUtil.Instance.getElementByKeyName(ruta, "Seccion", "add", "otra").Attribute("value").Value);
             string log = Instalacion.LeerLog(instalacion.Raiz);
