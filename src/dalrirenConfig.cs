@@ -303,8 +303,8 @@ namespace ConfiguradorDalriren
 
         /// <summary>
         /// Runs cacls through cmd on the folder and its subfolders, editing the ACL instead of
-        /// replacing it. Full control goes to the English group name first. Because of
-        /// "&amp;&amp;", the Spanish group is tried only when the first command succeeds. The
+        /// replacing it. Full control goes to the English group name first. Because of "&amp;", the
+        /// Spanish group is tried even when the English name does not resolve. The
         /// process is started with the runas verb and is not waited for, so the grants may still be
         /// running when the following steps start.
         /// </summary>
@@ -314,7 +314,7 @@ namespace ConfiguradorDalriren
             ProcessStartInfo info = new ProcessStartInfo();
             String addPath = Path.Combine(appPath, directoryName);
             info.FileName = "cmd.exe";
-            info.Arguments = "/c cacls \"" + addPath + "\" /t /e /p Everyone:f &&" + "cacls \"" + addPath + "\" /t /e /p Todos:f";
+            info.Arguments = "/c cacls \"" + addPath + "\" /t /e /p Everyone:f &" + "cacls \"" + addPath + "\" /t /e /p Todos:f";
             info.Verb = "runas";
             p.StartInfo = info;
             p.Start();
@@ -624,9 +624,7 @@ namespace ConfiguradorDalriren
 
                                 list_att2 = new List<Attribute>();
                                 list_att2.Add(new Attribute("key", "PathCatalogsDoctosDigitales"));
-                                // This uses the DIRECTORIOBASE value as read from the registry,
-                                // not the upper-cased appDir.
-                                list_att2.Add(new Attribute("value", dirBaseDalriren + "\\Extras\\CatalogsDoctosDigitales.xml"));
+                                list_att2.Add(new Attribute("value", aDirBase + "\\Extras\\CatalogsDoctosDigitales.xml"));
 
                                 AddNode(app + ".config", parentAppSetting, childItem, "add", list_att2);
 
@@ -2137,7 +2135,7 @@ namespace ConfiguradorDalriren
                 physicalDir = (string)Microsoft.Win32.Registry.GetValue(pathBinaryServer, binaryKey, null);
 
                 if (physicalDir == null){
-                    physicalDir = (string)Microsoft.Win32.Registry.GetValue(pathBinaryServer, binaryKey, null);
+                    physicalDir = (string)Microsoft.Win32.Registry.GetValue(pathBinaryServer.Replace(@"\SOFTWARE\", @"\SOFTWARE\Wow6432Node\"), binaryKey, null);
                 }
 
                 StringBuilder lineaNueva = new StringBuilder();

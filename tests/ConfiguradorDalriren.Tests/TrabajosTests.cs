@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -82,13 +83,23 @@ namespace ConfiguradorDalriren.Tests
             Assert.Equal(new[] { "smtp.outlook.com", "smtp.outlook.com", "smtp.outlook.com", "smtp.gmail.com" }, smtp);
         }
 
-        [Fact]
-        public void configuraDaPermisosALasCarpetasDelAlmacen()
+        [Theory]
+        [InlineData("Everyone Todos")]
+        [InlineData("Todos")]
+        public void configuraDaPermisosALasCarpetasDelAlmacen(string gruposDeWindows)
         {
             Instalacion instalacion = new Instalacion();
             string carpeta = instalacion.Ruta("ConfiguradorADD");
+            Environment.SetEnvironmentVariable("GRUPOS_CACLS", gruposDeWindows);
 
-            new dalrirenConfig().configura();
+            try
+            {
+                new dalrirenConfig().configura();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GRUPOS_CACLS", null);
+            }
 
             string permisos = "";
             for (int intento = 0; intento < 50 && permisos != "777"; intento++)
