@@ -147,7 +147,7 @@ namespace ConfiguradorDalriren
         }
 
         /// <summary>
-        /// Throws NullReferenceException when the path matches nothing. Use getNone to test for
+        /// Throws NullReferenceException when the path matches nothing. Use getNode to test for
         /// existence first.
         /// </summary>
         public String getSpecificAttributeValue(string path)
@@ -155,7 +155,7 @@ namespace ConfiguradorDalriren
             return diccionario.SelectSingleNode(path).Value;
         }
 
-        public XmlNode getNone(string path)
+        public XmlNode getNode(string path)
         {
             return diccionario.SelectSingleNode(path);
         }

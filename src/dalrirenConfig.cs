@@ -2103,16 +2103,16 @@ namespace ConfiguradorDalriren
 
             XmlManager clsManageXML = new XmlManager(configPath);
 
-            XmlNode nodeFound = clsManageXML.getNone("/*[local-name()='configuration']/*[local-name()='appSettings']/*[local-name()='add'][@key='DBServerName']/@value");
+            XmlNode nodeFound = clsManageXML.getNode("/*[local-name()='configuration']/*[local-name()='appSettings']/*[local-name()='add'][@key='DBServerName']/@value");
 
             if (nodeFound != null)
                 Program.Globals.instanciaBDADD = nodeFound.Value;
 
-            nodeFound = clsManageXML.getNone("/*[local-name()='configuration']/*[local-name()='appSettings']/*[local-name()='add'][@key='DBUserName']/@value");
+            nodeFound = clsManageXML.getNode("/*[local-name()='configuration']/*[local-name()='appSettings']/*[local-name()='add'][@key='DBUserName']/@value");
             if (nodeFound != null)
                 Program.Globals.usuarioBDADD = nodeFound.Value;
 
-            nodeFound = clsManageXML.getNone("/*[local-name()='configuration']/*[local-name()='appSettings']/*[local-name()='add'][@key='DBPassword']/@value");
+            nodeFound = clsManageXML.getNode("/*[local-name()='configuration']/*[local-name()='appSettings']/*[local-name()='add'][@key='DBPassword']/@value");
             if (nodeFound != null)
                 Program.Globals.passBDADD = ConfiguradorDalriren.Helpers.EncryptItemConfig.Instance.decryptItem(pathApp, "Dalriren.exe", nodeFound.Value, "DBPassword_crypto");
 
