@@ -329,7 +329,6 @@ namespace ConfiguradorDalriren
         public void configuraReistalar()
         {
             string dirBase = "DIRECTORIOBASE";
-            string strValueDirBase = dirBase;
             string dirBaseDalriren;
             string txtRegi = "InstallConfig_fp.txt";
             List<string> apps = new List<string>();
@@ -349,15 +348,13 @@ namespace ConfiguradorDalriren
                     }
                 }
 
-                dirBaseDalriren = "";
-
                 // The native registry view is tried first, then Wow6432Node for a 32-bit install
                 // on 64-bit Windows.
-                dirBaseDalriren = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Computación en Acción, SA CV\LORLEREL I Servidor de Aplicaciones\", strValueDirBase, null);
+                dirBaseDalriren = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Computación en Acción, SA CV\LORLEREL I Servidor de Aplicaciones\", dirBase, null);
 
                 if (dirBaseDalriren == null)
                 {
-                    dirBaseDalriren = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Computación en Acción, SA CV\LORLEREL I Servidor de Aplicaciones\", strValueDirBase, null);
+                    dirBaseDalriren = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Computación en Acción, SA CV\LORLEREL I Servidor de Aplicaciones\", dirBase, null);
                 }
 
                 String appDir = "";
@@ -368,11 +365,11 @@ namespace ConfiguradorDalriren
                 }
                 else
                 {
-                    dirBaseDalriren = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Computación en Acción, SA CV\LORLEREL I Formatos Digitales\", strValueDirBase, null);
+                    dirBaseDalriren = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Computación en Acción, SA CV\LORLEREL I Formatos Digitales\", dirBase, null);
 
                     if (dirBaseDalriren == null)
                     {
-                        dirBaseDalriren = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Computación en Acción, SA CV\LORLEREL I Formatos Digitales\", strValueDirBase, null);
+                        dirBaseDalriren = (string)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Computación en Acción, SA CV\LORLEREL I Formatos Digitales\", dirBase, null);
                     }
 
                     appDir = dirBaseDalriren;

@@ -41,9 +41,8 @@ namespace ConfiguradorDalriren.Common
             {
                 LogFileManager.WriteIntoLogFile(pathfilelog, log);
             }
-            catch (Exception err)
+            catch (Exception)
             {
-                string e = err.Message;
             }
         }
 
