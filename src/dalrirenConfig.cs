@@ -834,17 +834,17 @@ namespace ConfiguradorDalriren
             //Servidor de aplicaciones
             string fileDalriren = "Dalriren.config";
             string fileReporting = "Reporting.config";
-            string fileDigital = ("DigitalStorage.config");
-            string fileFiscal = ("Fiscal.config");
-            string fileDelivery = ("Delivery.config");
-            string fileSecurity = ("Security.config");
+            string fileDigital = "DigitalStorage.config";
+            string fileFiscal = "Fiscal.config";
+            string fileDelivery = "Delivery.config";
+            string fileSecurity = "Security.config";
             //9.0
-            string fileImportadorADD = ("Importador_Documentos.exe.config");
+            string fileImportadorADD = "Importador_Documentos.exe.config";
 
-            string svrAppDir = ("Servidor de Aplicaciones\\");
-            string myDir = ("ConvertidorADD\\");
-            string dirBase = ("DIRECTORIOBASE");
-            string tipoInstalacion = ("TIPOINSTALACION");
+            string svrAppDir = "Servidor de Aplicaciones\\";
+            string myDir = "ConvertidorADD\\";
+            string dirBase = "DIRECTORIOBASE";
+            string tipoInstalacion = "TIPOINSTALACION";
             string strAppIP = "127.0.0.1";
             string strValue = @"DIRECTORIODATOS";
 
@@ -1424,17 +1424,17 @@ namespace ConfiguradorDalriren
                 {
                     if (l.Contains("DalrirenEndPoint") & l.Contains("9080/dalriren") & l.Contains("<add"))
                     {
-                        line = "    <add key=\"DalrirenEndPoint\" value=\"http://" + strAppIP + ":9080/dalriren" + (getlaststr(l));
+                        line = "    <add key=\"DalrirenEndPoint\" value=\"http://" + strAppIP + ":9080/dalriren" + getlaststr(l);
                         lineaNueva.Append(line + "\r\n");
                     }
                     else if (l.Contains("ServiceLoader") & l.Contains("ServiceLoader.xml") & l.Contains("<add"))
                     {
-                        line = "    <add key=\"ServiceLoader\" value=\"" + strDirBase + "ServiceLoader.xml" + (getlaststr(l));
+                        line = "    <add key=\"ServiceLoader\" value=\"" + strDirBase + "ServiceLoader.xml" + getlaststr(l);
                         lineaNueva.Append(line + "\r\n");
                     }
                     else if (l.Contains("temporally") & l.Contains("HttpDefault") & l.Contains("<add"))
                     {
-                        line = "    <add key=\"temporally\" value=\"" + strDirBase + "HttpDefault\\temporally" + (getlaststr(l));
+                        line = "    <add key=\"temporally\" value=\"" + strDirBase + "HttpDefault\\temporally" + getlaststr(l);
                         lineaNueva.Append(line + "\r\n");
                     }
                     else if (l.Contains("temporallyUri") & l.Contains("temporally") & l.Contains("<add"))
@@ -1506,12 +1506,12 @@ namespace ConfiguradorDalriren
                         }
 
                         // "[port]" is written literally, as it stands in the template line.
-                        line = "    <add key=\"temporallyUri\" value=\"http://" + ipAddress + ":[port]/temporally/" + (getlaststr(l));
+                        line = "    <add key=\"temporallyUri\" value=\"http://" + ipAddress + ":[port]/temporally/" + getlaststr(l);
                         lineaNueva.Append(line + "\r\n");
                     }
                     else if (l.Contains("ApplicationPath") & l.Contains(" ") & l.Contains("<add"))
                     {
-                        line = "    <add key=\"ApplicationPath\" value=\"" + strDirBase + "HttpDefault" + (getlaststr(l));
+                        line = "    <add key=\"ApplicationPath\" value=\"" + strDirBase + "HttpDefault" + getlaststr(l);
                         lineaNueva.Append(line + "\r\n");
                     }
                     else
@@ -2126,7 +2126,7 @@ namespace ConfiguradorDalriren
             String fileEmailConfig = "EmailProvidersConfiguration.xml";
             string fileConfig;
             string physicalDir;
-            String svrAppDir = ("Servidor de Aplicaciones\\");
+            String svrAppDir = "Servidor de Aplicaciones\\";
 
             try {
                 physicalDir = (string)Microsoft.Win32.Registry.GetValue(pathBinaryServer, binaryKey, null);
