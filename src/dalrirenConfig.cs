@@ -625,14 +625,14 @@ namespace ConfiguradorDalriren
 
                                 AddNode(app + ".config", parentAppSetting, childItem, "add", list_att2);
 
-                                string childItemAprovAnualCancel = "//configuration/appSettings/add[@key='RetencionNameSpaceCancel']";
+                                string childItemRetencionCancel = "//configuration/appSettings/add[@key='RetencionNameSpaceCancel']";
 
                                 list_att2 = new List<Attribute>();
                                 list_att2.Add(new Attribute("key", "RetencionNameSpaceCancel"));
                                 list_att2.Add(new Attribute("value", "http://www.sat.gob.mx/esquemas/retencionpago/1"));
                                 list_att2.Add(new Attribute("lockItem", "true"));
 
-                                AddNode(app + ".config", parentAppSetting, childItemAprovAnualCancel, "add", list_att2);
+                                AddNode(app + ".config", parentAppSetting, childItemRetencionCancel, "add", list_att2);
 
                                 childItem = "//configuration/appSettings/add[@key='FTPCerSAT']";
                                 DeleteNode(app + ".config", parentAppSetting, childItem, "add");
