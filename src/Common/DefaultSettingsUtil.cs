@@ -11,7 +11,7 @@ namespace ConfiguradorDalriren.Common
     public class DefaultSettingsUtil
     {
         #region Singleton Pattern
-        private static object syncInts = new object();
+        private static object syncInst = new object();
         private static volatile DefaultSettingsUtil instance;
 
         public static DefaultSettingsUtil Instance
@@ -20,7 +20,7 @@ namespace ConfiguradorDalriren.Common
             {
                 if (instance == null)
                 {
-                    lock (syncInts)
+                    lock (syncInst)
                     {
                         if (instance == null)
                         {

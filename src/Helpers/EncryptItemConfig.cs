@@ -14,7 +14,7 @@ namespace ConfiguradorDalriren.Helpers
     public class EncryptItemConfig
     {
         #region Singleton Pattern
-        private static object syncIns = new object();
+        private static object syncInst = new object();
         private static volatile EncryptItemConfig instance;
         public static EncryptItemConfig Instance
         {
@@ -22,7 +22,7 @@ namespace ConfiguradorDalriren.Helpers
             {
                 if (instance == null)
                 {
-                    lock (syncIns)
+                    lock (syncInst)
                     {
                         if (instance == null)
                         {
