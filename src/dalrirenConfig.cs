@@ -747,7 +747,6 @@ namespace ConfiguradorDalriren
                     AddNode(origFileConfig, clientParent, parentItem, "endpoint", list_att);
 
                     list_att.Clear();
-                    String appSettingsParent = "configuration/appSettings";
                     parentItem = "//configuration/appSettings/add[@key='DalrirenSchemaVersion']";
                     list_att.Add(new Attribute("value", "1.1.4.0"));
 
